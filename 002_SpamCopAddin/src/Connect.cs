@@ -33,6 +33,7 @@ namespace SpamCopAddin
 		{
 			applicationObject = application;
 			addInInstance = addInInst;
+			Globals.SpamCopAddin = this;
 
 			// When loaded after startup, Outlook will not raise OnStartupComplete, so it is called
 			// here to do the same setup.
@@ -55,6 +56,36 @@ namespace SpamCopAddin
 		}
 		public void OnAddInsUpdate (ref System.Array custom)
 		{
+		}
+
+		public void OnStartupComplete(ref System.Array custom)
+		{
+			object missing = System.Reflection.Missing.Value;
+
+			Explorer objActiveExplorer = null;
+			try 
+			{
+				object o = applicationObject.GetType().InvokeMember(
+					@"ActiveExplorer",
+					BindingFlags.GetProperty,
+					null,
+					applicationObject,
+					null);
+				objActiveExplorer = (Explorer)o;
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(string.Format("Unable to get the explorer: {0}", ex.Message));
+				return;
+			}
+			// The button is added to the "Standard" bar under the caption "SpamCop", by which
+			// OnBeginShutdown finds it again.
+			CommandBar oStandardBar = objActiveExplorer.CommandBars["Standard"];
+			_button = (CommandBarButton)oStandardBar.Controls.Add(MsoControlType.msoControlButton, missing, missing, missing, true);
+			_button.Caption = "SpamCop";
+			_button.Tag = "SpamCop";
+			_button.TooltipText = "Copy the selected mail's headers and body to the clipboard";
+			_button.Click += Button_Click;
 		}
 
 		private void Button_Click(CommandBarButton cmdBarbutton, ref bool cancel) 
@@ -246,6 +277,7 @@ namespace SpamCopAddin
 					}
 					
 					Trace.IndentLevel--;
+					i++;
 				}
 			}
 			catch (Exception ex)
