@@ -28,7 +28,7 @@ namespace SpamCopAddin.Tests
 
 		private static string Mail(string name, string text)
 		{
-			string path = Path.Combine(TestContext.CurrentContext.WorkDirectory, name);
+			string path = Path.Combine(Path.GetTempPath(), name);
 			File.WriteAllText(path, text);
 			return path;
 		}
