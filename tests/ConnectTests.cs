@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Extensibility;
@@ -100,24 +101,23 @@ namespace SpamCopAddin.Tests
 		}
 
 		[Test]
-		public void ClickCopiesHeadersAndPlainBody()
+		public void ClickCopiesHeadersAndPlainOrHtmlBody()
 		{
-			Assert.IsEmpty(Click(Program.Open(Mail("spam.txt", Headers + "Cheap pills\n"))));
+			Application application = Program.Open(Mail("spam.txt", Headers + "Cheap pills\n"));
+			object mapi = application.ActiveExplorer.Selection.Cast<MailItem>().Single().MAPIOBJECT;
+			Assert.IsEmpty(Click(application));
 			Assert.AreEqual(Headers + "Cheap pills\r\n", Clipboard.GetText());
-		}
+			Assert.AreEqual(0, Marshal.Release(Marshal.GetIUnknownForObject(mapi)), "COM references left");
 
-		[Test]
-		public void ClickWithTwoMailsWarnsAndCopiesTheLastOnesHtml()
-		{
-			Application application = Program.Open(Mail("a.txt", Headers + "first"), Mail("b.html", Headers + "<p>second</p>"));
-			Assert.AreEqual(new[] { "Only one mail item should be selected" }, Click(application));
+			Assert.IsEmpty(Click(Program.Open(Mail("b.html", Headers + "<p>second</p>"))));
 			Assert.AreEqual(Headers + "<p>second</p>", Clipboard.GetText());
 		}
 
 		[Test]
-		public void ClickLeavesTheClipboardWithoutAMailWithHeaders()
+		public void ClickLeavesTheClipboardUnlessOneMailWithHeaders()
 		{
 			Assert.AreEqual(new[] { "A mail item must be selected" }, Click(Program.Open()));
+			Assert.AreEqual(new[] { "Only one mail item should be selected" }, Click(Program.Open(Mail("a.txt", Headers + "first"), Mail("b.html", Headers))));
 			Assert.AreEqual(new[] { "GetStringProperty(PR_TRANSPORT_MESSAGE_HEADERS_W) failed: 263040" },
 				Click(Program.Open(Mail("sent.txt", "\nNo headers"))));
 			MailItem meeting = new MailItem { MessageClass = "IPM.Schedule.Meeting.Request", MAPIOBJECT = new MapiMessage(Headers), Body = "meet" };

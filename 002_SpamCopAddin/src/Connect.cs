@@ -116,10 +116,9 @@ namespace SpamCopAddin
 				else if (objActiveExplorer.Selection.Count > 1)
 				{
 					MessageBox.Show("Only one mail item should be selected", "SpamCop Plugin");
+					return;
 				}
 
-				// Every selected item is still processed even after the warnings above; with
-				// several notes selected, each one overwrites the clipboard and the last one wins.
 				foreach (object obj in objActiveExplorer.Selection)
 				{
 					object placeholder = obj.GetType().InvokeMember(
@@ -204,9 +203,11 @@ namespace SpamCopAddin
 						}
 						finally
 						{
-						  // Releases the reference taken by GetIUnknownForObject; it runs on every
-						  // path out of the try, including the early returns.
+						  // Releases the references taken by GetIUnknownForObject and QueryInterface;
+						  // it runs on every path out of the try, including the early returns.
 						  System.Runtime.InteropServices.Marshal.Release(pUnk);
+						  if (pIMessage != System.IntPtr.Zero)
+						    System.Runtime.InteropServices.Marshal.Release(pIMessage);
 						}
 						// Done reading header
 					    }
