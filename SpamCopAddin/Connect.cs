@@ -121,7 +121,7 @@ namespace SpamCopAddin
 
 				foreach (object obj in objActiveExplorer.Selection)
 				{
-					object placeholder = obj.GetType().InvokeMember(
+					object messageClass = obj.GetType().InvokeMember(
 						@"MessageClass",
 						BindingFlags.GetProperty,
 						null,
@@ -129,7 +129,7 @@ namespace SpamCopAddin
 						null);
 					// Only items whose MessageClass is exactly "IPM.Note" are cast to MailItem;
 					// other item types are skipped silently.
-					if (String.Equals(placeholder.ToString(), "IPM.Note"))
+					if (String.Equals(messageClass.ToString(), "IPM.Note"))
 					{
 						MailItem mail = (MailItem)obj;
 
@@ -250,7 +250,7 @@ namespace SpamCopAddin
 			{
 				foreach (object obj in controls)
 				{
-					object placeholder = obj.GetType().InvokeMember(
+					object controlType = obj.GetType().InvokeMember(
 						@"Type",
 						BindingFlags.GetProperty,
 						null,
@@ -259,7 +259,7 @@ namespace SpamCopAddin
 					
 					// The Type property comes back through late binding, and its string form is
 					// parsed into MsoControlType so it can be compared.
-					MsoControlType iControlType = (MsoControlType) Enum.Parse(typeof(MsoControlType), placeholder.ToString(), false);
+					MsoControlType iControlType = (MsoControlType) Enum.Parse(typeof(MsoControlType), controlType.ToString(), false);
 					
 					Trace.WriteLine(String.Format("Control {0} - Type {1}", i, iControlType));
 					Trace.IndentLevel++;
@@ -301,7 +301,7 @@ namespace SpamCopAddin
 					null,
 					applicationObject,
 					null);
-				objActiveExplorer = (Microsoft.Office.Interop.Outlook.Explorer)o;
+				objActiveExplorer = (Explorer)o;
 			}
 			catch(Exception ex)
 			{
